@@ -1,0 +1,9 @@
+/*
+ * Declares an empty class, internal by default since it has no access modifier.
+ */
+namespace GarvaRia.Core
+{
+    class Misc
+    {
+    }
+}

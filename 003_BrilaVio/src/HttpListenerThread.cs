@@ -1,0 +1,100 @@
+using Garvaria.Core;
+using System;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace BrilaVio
+{
+    public class HttpListenerThread
+    {
+        public class CRMAuthorizationCodeReceivedEventArgs : EventArgs
+        {
+            public string ClientId { get; set; }
+            public string Code { get; set; }
+        }
+
+        private HttpListener listener;
+        public event EventHandler<CRMAuthorizationCodeReceivedEventArgs> CRMAuthorizationCodeReceived;
+
+        public HttpListenerThread(string _listenUrl)
+        {
+            if (string.IsNullOrEmpty(_listenUrl))
+            {
+                _listenUrl = "https://localhost:7240";
+            }
+            if (!_listenUrl.EndsWith("/"))
+            {
+                _listenUrl += "/";
+            }
+
+            this.listener = new HttpListener();
+            this.listener.Prefixes.Add(_listenUrl); //https://localhost:7240/ is the uri for callback
+        }
+
+        public void StartListen()
+        {
+            if (!listener.IsListening)
+            {
+                listener.Start();
+                Task.Factory.StartNew(async () =>
+                {
+                    while (true)
+                    {
+                        await Listen(listener);
+                    }
+                }, TaskCreationOptions.LongRunning);
+                Console.WriteLine("Listener started");
+            }
+        }
+
+        public void StopListen()
+        {
+            if (listener.IsListening)
+            {
+                listener.Stop();
+                Console.WriteLine("Listener stopped");
+            }
+        }
+
+        private async Task Listen(HttpListener httpListener)
+        {
+            try
+            {
+                var context = await this.listener.GetContextAsync();
+                var request = context.Request;
+                var response = context.Response;
+
+                var eventArgs = new CRMAuthorizationCodeReceivedEventArgs();
+
+                Console.WriteLine($"Request Hit: {request.Url}");
+
+                if (request.QueryString["Code"] != null)
+                {
+                    eventArgs.Code = request.QueryString["Code"];
+                    eventArgs.ClientId = App.ClientName;
+                }
+
+                if (eventArgs != null)
+                {
+                    this.CRMAuthorizationCodeReceived(this, eventArgs);
+                }
+
+                string responseString = "";
+                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
+                response.ContentLength64 = buffer.Length;
+                var output = response.OutputStream;
+                await output.WriteAsync(buffer, 0, buffer.Length);
+                output.Close();
+
+                listener.Stop();
+            }
+            catch (HttpListenerException ex)
+            {
+                // Log the custom error,
+                RaygunLogger.LogErrorWithInternalId(ref App._raygunClient, App.MQClient.GetCustomerInternalIdentifier(), ex);
+                Console.WriteLine($"Listener error: {ex}");
+            }
+        }
+    }
+}

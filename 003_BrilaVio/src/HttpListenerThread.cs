@@ -1,4 +1,4 @@
-using Garvaria.Core;
+using GarvaRia.Core;
 using System;
 using System.Net;
 using System.Text;

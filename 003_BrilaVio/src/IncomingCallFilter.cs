@@ -1,4 +1,4 @@
-using Garvaria.Core;
+using GarvaRia.Core;
 using PhoneNumbers;
 
 namespace BrilaVio

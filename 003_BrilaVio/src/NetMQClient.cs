@@ -1,12 +1,12 @@
 using System.Text;
 using System.Text.Json;
 using MQTTnet;
-using MQTTnet.Client;
+using BrilaVio.Models.Reports;
 using MQTTnet.Exceptions;
 using MQTTnet.Extensions.ManagedClient;
 using MQTTnet.Protocol;
 using MQTTnet.Server;
-using Garvaria.Core;
+using GarvaRia.Core;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -20,7 +20,7 @@ namespace BrilaVio
     {
         private IManagedMqttClient _ManagedMqttClient;
 
-        private MqttFactory _factory;
+        private MqttClientFactory _factory;
         private LocationString? location;
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace BrilaVio
         /// </summary>
         public NetMQClient()
         {
-            _factory = new MqttFactory();
+            _factory = new MqttClientFactory();
             _ManagedMqttClient = _factory.CreateManagedMqttClient();
             _ManagedMqttClient.ConnectedAsync += MqttConnecthandler;
             _ManagedMqttClient.DisconnectedAsync += MqttDisconnectHandler;
@@ -206,7 +206,7 @@ namespace BrilaVio
                 
             } catch(Exception ex)
             {
-                App._raygunClient.LogErrorWithInternalId<App>(App.MQClient.GetCustomerInternalIdentifier(), ex);
+                RaygunLogger.LogErrorWithInternalId(ref App._raygunClient, App.MQClient.GetCustomerInternalIdentifier(), ex);
                 Console.WriteLine(ex.ToString());
             }
         }
@@ -274,7 +274,7 @@ namespace BrilaVio
             }
             catch (Exception ex)
             {
-                App._raygunClient.LogErrorWithInternalId<App>(App.MQClient.GetCustomerInternalIdentifier(), ex);
+                RaygunLogger.LogErrorWithInternalId(ref App._raygunClient, App.MQClient.GetCustomerInternalIdentifier(), ex);
                 MessageBox.Show(ex.Message);
                 Console.WriteLine(ex);
             }

@@ -1,5 +1,5 @@
-using Garvaria.Core;
-using Garvaria.Core.DatabaseModels;
+using GarvaRia.Core;
+using GarvaRia.Core.DatabaseModels;
 
 namespace BrilaVio;
 
@@ -13,7 +13,7 @@ public delegate void CopyNumberDelegate(IPopup sender, IncomingCallMQTT incoming
 /// <summary>
 /// Both popup styles implement this, so callers subscribe the same way whichever style is chosen.
 /// </summary>
-public interface IPopup
+public partial interface IPopup
 {
     Guid Guid { get; set; }
     event GarvariaDelegate? GarvariaButtonClicked;

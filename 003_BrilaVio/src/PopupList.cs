@@ -1,6 +1,6 @@
 namespace BrilaVio
 {
-    public interface IPopup
+    public partial interface IPopup
     {
         public Guid Guid { get; set; }
 

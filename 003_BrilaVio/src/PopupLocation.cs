@@ -21,3 +21,16 @@ public class PopupLocation
     }
 
 }
+
+
+/// <summary>
+/// Screen corner where popups are placed.
+/// </summary>
+public enum POPUPLOCATION
+{
+    Topleft,
+    Topright,
+    Bottomleft,
+    Bottomright
+
+}

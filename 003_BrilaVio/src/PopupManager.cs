@@ -1,11 +1,10 @@
 using System;
 using BrilaVio.ClassicPopup;
-using Garvaria.Core;
+using GarvaRia.Core;
 using BrilaVio.ViewModels.Popups.EzyVetPopup;
 using System.Windows;
 using System.Threading.Tasks;
-using Garvaria.Core.DatabaseModels;
-using BrilaVio.ViewModels.Settings;
+using GarvaRia.Core.DatabaseModels;
 
 namespace BrilaVio;
 internal class PopupManager

@@ -21,3 +21,13 @@ public class PopupStyle
     }
 
 }
+
+
+/// <summary>
+/// Selects which popup window type shows a call.
+/// </summary>
+public enum POPUPSTYLE
+{
+    Classic,
+    EzyVet
+}

@@ -1,9 +1,9 @@
 #nullable disable
 
-using Garvaria.Core;
-using Garvaria.Core.Models.Popup;
-using Garvaria.Core.Models.Report;
-using BrilaVio.DataModels;
+using GarvaRia.Core;
+using BrilaVio.Models.Report;
+using GarvaRia.Core.Models.Report;
+using BrilaVio.Models.Reports;
 using Microsoft.Reporting.WinForms;
 using Newtonsoft.Json;
 using System;

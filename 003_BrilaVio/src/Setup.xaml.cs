@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;
-using Garvaria.Core;
+using GarvaRia.Core;
 
 namespace BrilaVio;
 
@@ -92,13 +92,13 @@ public partial class Setup : Window
 
     private void showpupup(object sender, RoutedEventArgs e)
     {
-        var pi = new Garvaria.Core.PopupInfo()
+        var pi = new GarvaRia.Core.PopupInfo()
         {
             Guid = Guid.NewGuid(),
             CallerID = "test",
             Number = "444444",
             IsKnown = false,
-            Clients = new List<Garvaria.Core.DatabaseModels.PhoneClient>()
+            Clients = new List<GarvaRia.Core.DatabaseModels.PhoneClient>()
         };
 
         // ShowPopup takes the info by ref, so it runs on the UI dispatcher with the local captured
@@ -108,13 +108,13 @@ public partial class Setup : Window
 
     private void showpupup2(object sender, RoutedEventArgs e)
     {
-        var pi = new Garvaria.Core.PopupInfo()
+        var pi = new GarvaRia.Core.PopupInfo()
         {
             Guid = Guid.NewGuid(),
             CallerID = "Sample Caller",
             Number = "5555550100",
             IsKnown = true,
-            Clients = new List<Garvaria.Core.DatabaseModels.PhoneClient>()
+            Clients = new List<GarvaRia.Core.DatabaseModels.PhoneClient>()
                 { new() { ClientId = "666", FirstName = "first", LastName = "last" } }
         };
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Garvaria.Core;
+using GarvaRia.Core;
 using Clipboard = System.Windows.Clipboard;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 
@@ -15,6 +15,17 @@ public partial class PopUpClassic : Window, IPopup
     public PopupInfo _popupInfo;
     public Color Backgroudclolor;
 
+
+    public string Number
+    {
+        get => _popupInfo.Number;
+        set => _popupInfo.Number = value;
+    }
+
+    public void DisposeParent()
+    {
+        Close();
+    }
 
     public event GarvariaDelegate? GarvariaButtonClicked;
     public event CopyNumberDelegate? CopyButtonClicked;

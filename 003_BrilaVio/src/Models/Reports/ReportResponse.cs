@@ -1,4 +1,4 @@
-using Garvaria.Core.Models.Report;
+using GarvaRia.Core.Models.Report;
 
 namespace BrilaVio.Models.Reports
 {

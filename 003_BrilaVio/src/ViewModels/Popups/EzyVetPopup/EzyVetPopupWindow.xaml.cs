@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
-using Garvaria.Core;
-using Garvaria.Core.DatabaseModels;
+using GarvaRia.Core;
+using GarvaRia.Core.DatabaseModels;
 using Clipboard = System.Windows.Clipboard;
 using Control = System.Windows.Controls.Control;
 
@@ -20,6 +20,17 @@ public partial class EzyVetPopupWindow : Window, IPopup
         set => _popupInfo.Guid = value;
     }
     
+    public string Number
+    {
+        get => _popupInfo.Number;
+        set => _popupInfo.Number = value;
+    }
+
+    public void DisposeParent()
+    {
+        Close();
+    }
+
     public event GarvariaDelegate? GarvariaButtonClicked;
     public event CopyNumberDelegate? CopyButtonClicked;
     public event EventHandler? SkipUpdateButtonClicked;

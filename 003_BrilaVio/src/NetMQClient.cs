@@ -5,7 +5,6 @@ using BrilaVio.Models.Reports;
 using MQTTnet.Exceptions;
 using MQTTnet.Extensions.ManagedClient;
 using MQTTnet.Protocol;
-using MQTTnet.Server;
 using GarvaRia.Core;
 using System.Windows;
 using System.Windows.Threading;
@@ -329,11 +328,11 @@ namespace BrilaVio
             var options = new MqttClientOptionsBuilder();
             options.WithClientId(MqttClientId)
                     .WithCredentials(username, password)
-                    .WithTls()
+                    .WithTlsOptions(o => o.UseTls())
                     .WithCleanSession(true);
             if (isWebSocket == true)
             {
-                options.WithWebSocketServer(ConnectionUrl);
+                options.WithWebSocketServer(o => o.WithUri(ConnectionUrl));
             }
             else
             {

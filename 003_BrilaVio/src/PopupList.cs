@@ -2,8 +2,6 @@ namespace BrilaVio
 {
     public partial interface IPopup
     {
-        public Guid Guid { get; set; }
-
         public string Number { get; set; }
 
         public void DisposeParent();

@@ -103,12 +103,12 @@ namespace GarvaRia.Core
         }
 
         /// <summary>
-        /// Only the first character counts: "x45" is true, "2025550123x45" is false, and "" is
-        /// false.
+        /// Only the first character counts: "x45" is true, "2025550123x45" is false, and "" or null
+        /// is false.
         /// </summary>
         public bool IsStandalonePrefixedExtensionNumber(string phoneNumber)
         {
-            if (phoneNumber != null && phoneNumber.Length == 0)
+            if (phoneNumber == null || phoneNumber.Length == 0)
             {
                 return false;
             }

@@ -75,7 +75,9 @@ namespace BrilaVio
                     eventArgs.ClientId = App.ClientName;
                 }
 
-                if (eventArgs != null)
+                // Only the callback that carries a code is handed on and ends listening; other
+                // requests, such as a browser's icon request, are answered and listening goes on.
+                if (eventArgs.Code != null)
                 {
                     this.CRMAuthorizationCodeReceived(this, eventArgs);
                 }
@@ -87,7 +89,10 @@ namespace BrilaVio
                 await output.WriteAsync(buffer, 0, buffer.Length);
                 output.Close();
 
-                listener.Stop();
+                if (eventArgs.Code != null)
+                {
+                    listener.Stop();
+                }
             }
             catch (HttpListenerException ex)
             {

@@ -53,7 +53,7 @@ namespace BrilaVio
 
         private bool ShouldNumberBeMasked(string phoneNumber)
         {
-            var number = PhoneNumberUtils.GetParsedPhoneNumber(phoneNumber, "US").NationalNumber.ToString();
+            var number = PhoneNumberUtils.GetParsedPhoneNumber(phoneNumber, "US")?.NationalNumber.ToString();
             return _mask.Equals(number);
         }
 

@@ -15,6 +15,8 @@ public class IncomingCallFilterTests
         Assert.False(filter.ShouldCallShowPopup("2025550123x45"));
         Assert.True(filter.ShouldCallShowPopup("3035550199"));
         Assert.False(filter.ShouldCallShowPopup("x45"));
+        // The trimmed form "+1 303-555-0199;ext=" does not parse.
+        Assert.True(filter.ShouldCallShowPopup("+1 303-555-0199;ext=45"));
     }
 }
 

@@ -29,12 +29,12 @@ internal static class RegistryStuff
 
     #region RegistryGetterSetters
     #region Helperfunctions
-    private static RegistryKey MachineRegEntry()
+    private static RegistryKey MachineRegEntry(bool writable = false)
     {
         // OpenSubKey returns null when the key is absent, so every machine getter and setter then
-        // throws a NullReferenceException; the key must exist beforehand, and writing needs access
-        // to HKLM.
-        return RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(@"SOFTWARE\Garvaria", true);
+        // throws a NullReferenceException; the key must exist beforehand. Only the setters open
+        // it writable, since writing needs access to HKLM.
+        return RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(@"SOFTWARE\Garvaria", writable);
     }
     private static RegistryKey MachineRegEntry32bit()
     {
@@ -55,10 +55,10 @@ internal static class RegistryStuff
         UserRegistryKey().SetValue("PopupStyle", PopupStyle, RegistryValueKind.String);
         UserRegistryKey().SetValue("FilterMask", filterMask, RegistryValueKind.String);
 
-        MachineRegEntry().SetValue("CRMName", pluginName, RegistryValueKind.String);
-        MachineRegEntry().SetValue("UpdateChannel", updateChannel, RegistryValueKind.String);
-        MachineRegEntry().SetValue("ChromeExtension", ChromeExtension ? 1 : 0, RegistryValueKind.DWord);
-        MachineRegEntry().SetValue("HidePopups", shouldHidePopups ? 1 : 0, RegistryValueKind.DWord);
+        MachineRegEntry(true).SetValue("CRMName", pluginName, RegistryValueKind.String);
+        MachineRegEntry(true).SetValue("UpdateChannel", updateChannel, RegistryValueKind.String);
+        MachineRegEntry(true).SetValue("ChromeExtension", ChromeExtension ? 1 : 0, RegistryValueKind.DWord);
+        MachineRegEntry(true).SetValue("HidePopups", shouldHidePopups ? 1 : 0, RegistryValueKind.DWord);
 
     }
 
@@ -66,7 +66,7 @@ internal static class RegistryStuff
     {
         // The protected string is stored as UTF-32 bytes; GetConnectionSecret must decode with the
         // same encoding.
-        MachineRegEntry().SetValue("WAMPSecret", Encoding.UTF32.GetBytes(DataProtectionApiWrapper.Encrypt(secret)), RegistryValueKind.Binary);
+        MachineRegEntry(true).SetValue("WAMPSecret", Encoding.UTF32.GetBytes(DataProtectionApiWrapper.Encrypt(secret)), RegistryValueKind.Binary);
     }
     #endregion
 

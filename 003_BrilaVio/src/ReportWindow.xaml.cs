@@ -57,6 +57,12 @@ public partial class ReportWindow : Window
 
     private async void btnGenerateReport_Click(object sender, RoutedEventArgs e)
     {
+        // A cleared or unreadable date leaves SelectedDate empty, so no report is asked for.
+        if (dtFrom.SelectedDate == null || dtTo.SelectedDate == null)
+        {
+            MessageBox.Show("Please select a From Date and a To Date.");
+            return;
+        }
         Cursor = Cursors.Wait;
         var reportType = ((ReportType)cboReportType.SelectedItem).Reporttype;
         // These en-US short dates are shown on the report as typed; the UTC values below are what

@@ -58,6 +58,12 @@ internal class PopupManager
         // The slot is taken before positioning, so SetPosition stacks this popup above the ones
         // already shown.
         int position = popupList.Add(popup);
+        // With all 25 slots taken the popup could be neither placed nor dismissed, so it is dropped.
+        if (position == -1)
+        {
+            ((Window)popup).Close();
+            return;
+        }
 
         ((Window)popup).Loaded += OnLoaded;
         ((Window)popup).Deactivated += OnDeactivated;
@@ -89,6 +95,12 @@ internal class PopupManager
         }
 
         int position = popupList.Add(popup);
+        // With all 25 slots taken the popup could be neither placed nor dismissed, so it is dropped.
+        if (position == -1)
+        {
+            ((Window)popup).Close();
+            return;
+        }
 
         ((Window)popup).Loaded += OnLoaded;
         ((Window)popup).Deactivated += OnDeactivated;
@@ -225,7 +237,7 @@ internal class PopupManager
 
     /// <summary>
     /// Stacks popups by slot, each one window height from the corner: at Bottomright with height
-    /// 120 and slot 2, Top = work-area height − 360.
+    /// 120 and slot 2, Top = work-area bottom − 360.
     /// </summary>
     private static void SetPosition(int pos, IPopup popup)
     {
@@ -249,13 +261,13 @@ internal class PopupManager
             case POPUPLOCATION.Bottomright:
                 if (pos == 0)
                 {
-                    window.Left = System.Windows.SystemParameters.WorkArea.Width - window.Width;
-                    window.Top = System.Windows.SystemParameters.WorkArea.Height - window.Height;
+                    window.Left = System.Windows.SystemParameters.WorkArea.Right - window.Width;
+                    window.Top = System.Windows.SystemParameters.WorkArea.Bottom - window.Height;
                 }
                 else
                 {
-                    window.Left = System.Windows.SystemParameters.WorkArea.Width - window.Width;
-                    window.Top = System.Windows.SystemParameters.WorkArea.Height - (window.Height * (pos + 1));
+                    window.Left = System.Windows.SystemParameters.WorkArea.Right - window.Width;
+                    window.Top = System.Windows.SystemParameters.WorkArea.Bottom - (window.Height * (pos + 1));
                 }
                 return;
             case POPUPLOCATION.Topleft:

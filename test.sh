@@ -2,7 +2,7 @@
 # Builds all three parts and runs both test projects; exits non-zero on any failure.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build 003_BrilaVio/BrilaVio.csproj
+dotnet build BrilaVio/BrilaVio.csproj
 dotnet build tests/quaneTia.Tests/quaneTia.Tests.csproj
 # The managed MQTT client test needs a broker on 127.0.0.1:1883.
 pgrep -x mosquitto >/dev/null || mosquitto -d

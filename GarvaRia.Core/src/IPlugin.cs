@@ -25,7 +25,7 @@ namespace GarvaRia.Core
         /// The parameters mirror PopupInfo's fields: nullable start, required end, caller name,
         /// number, known flag and line.
         /// </summary>
-        public delegate void Calldelegate(DateTime? startTime, DateTime endTime, string callerName, string PhoneNumber, bool isKown, string line);
+        public delegate void Calldelegate(DateTime? startTime, DateTime endTime, string callerName, string phoneNumber, bool isKnown, string line);
 
         Guid Id { get; }
 

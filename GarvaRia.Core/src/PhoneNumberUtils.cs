@@ -139,9 +139,7 @@ namespace GarvaRia.Core
         private ISet<char> GetExtensionPrefixSet()
         {
 
-            HashSet<char> set = new HashSet<char>() { 'x', '#', ';', ',' };
-
-            return set;
+            return new HashSet<char>() { 'x', '#', ';', ',' };
         }
 
         public string TrimExtensionAndExtensionPrefix(string phoneNumber)
@@ -154,7 +152,7 @@ namespace GarvaRia.Core
                 // stops at x, and the second drops x, giving "2025550123". The extension is
                 // trimmed as a set of characters, not as a suffix, and a bare "x45" becomes an
                 // empty string.
-                return phoneNumber.TrimEnd(extension?.ToCharArray()).TrimEnd(GetExtensionPrefixSet().ToArray());
+                return phoneNumber.TrimEnd(extension.ToCharArray()).TrimEnd(GetExtensionPrefixSet().ToArray());
             }
 
             return phoneNumber;
@@ -204,7 +202,7 @@ namespace GarvaRia.Core
             // Example: in "+1 555-0123 (202)" the '(' sits at index 12, giving the local part "+1
             // 555-0123 " and the area section "(202)"; after trimming and removing "+1", "+1 (202)
             // 555-0123" is reparsed and formatted as "(202) 555-0123". Text after ')' is dropped.
-            string countryCode = number.Substring(0, areaCodeSeperatorIndex);
+            string localNumber = number.Substring(0, areaCodeSeperatorIndex);
 
             string areaCode = number[areaCodeSeperatorIndex..];
 
@@ -223,9 +221,9 @@ namespace GarvaRia.Core
 
             }
             char[] charsToTrim = { '-', ' ' };
-            string localeCodeReplacement = "+1";
-            countryCode = countryCode.Replace(localeCodeReplacement, "");
-            numberProto = GetParsedPhoneNumber($"{localeCodeReplacement} ({areaCode.Trim(charsToTrim)}) {countryCode.Trim(charsToTrim)}");
+            string countryCode = "+1";
+            localNumber = localNumber.Replace(countryCode, "");
+            numberProto = GetParsedPhoneNumber($"{countryCode} ({areaCode.Trim(charsToTrim)}) {localNumber.Trim(charsToTrim)}");
 
             if (numberProto == null)
             {

@@ -13,7 +13,7 @@ namespace BrilaVio
     internal class PopupList
     {
         private IPopup[] array;
-        private object lock1 = new object();
+        private object arrayLock = new object();
 
         public PopupList(int size)
         {
@@ -30,7 +30,7 @@ namespace BrilaVio
         /// </summary>
         public int Add(IPopup popup)
         {
-            lock(lock1) {
+            lock(arrayLock) {
                 var i = -1;
                 for(int j = 0; j < array.Length; j++)
                 {
@@ -51,7 +51,7 @@ namespace BrilaVio
         /// </summary>
         public IPopup GetPopupByGUID(Guid guid)
         {
-            lock (lock1)
+            lock (arrayLock)
             {
                 for (var i = 0; i < array.Length; i++)
                 {
@@ -73,13 +73,13 @@ namespace BrilaVio
         /// </summary>
         public void RemoveByGUID(Guid guid)
         {
-            lock (lock1)
+            lock (arrayLock)
             {
                 for (int i = 0; i < array.Length; i++)
                 {
                     if (array[i] != null)
                     {
-                        if (array[i]?.Guid.CompareTo(guid) == 0)
+                        if (array[i].Guid.CompareTo(guid) == 0)
                         {
                             array[i] = null;
                             break;

@@ -87,7 +87,7 @@ internal static class RegistryStuff
 
     internal static string GetFilterMask()
     {
-        return (string)UserRegistryKey().GetValue("FilterMask", "").ToString();
+        return UserRegistryKey().GetValue("FilterMask", "").ToString();
     }
     internal static string GetUpdateChannel()
     {
@@ -95,7 +95,7 @@ internal static class RegistryStuff
     }
     internal static string GetCurrentCRM()
     {
-        return (string)MachineRegEntry().GetValue("CRMName", "").ToString();
+        return MachineRegEntry().GetValue("CRMName", "").ToString();
     }
     internal static string GetConnectionSecret()
     {
@@ -136,17 +136,17 @@ internal static class RegistryStuff
 
     internal static string GetCrmAPIUrl()
     {
-        return (string)MachineRegEntry().GetValue("url", "").ToString();
+        return MachineRegEntry().GetValue("url", "").ToString();
     }
 
     internal static string GetCrmClientId()
     {
-        return (string)MachineRegEntry().GetValue("ClientID", "").ToString();
+        return MachineRegEntry().GetValue("ClientID", "").ToString();
     }
 
     internal static string GetCrmRedirectUrl()
     {
-        return (string)MachineRegEntry().GetValue("RedirectURL", "").ToString();
+        return MachineRegEntry().GetValue("RedirectURL", "").ToString();
     }
     #endregion
     #endregion

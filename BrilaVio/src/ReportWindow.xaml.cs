@@ -141,13 +141,11 @@ public partial class ReportWindow : Window
             ds.Tables[0].TableName = "tblActCallsPerDay";
             ds.Tables[1].TableName = "tblActCallsPerDayChart";
             ds.Tables[2].TableName = "tblActCallsPerDayDetails";
-            var totalCall = 0;
             // Sum of Calls over every day row; for 10, 0 and 20 this gives 30.
-            totalCall = Convert.ToInt32(ds.Tables["tblActCallsPerDay"].Compute("Sum(Calls)", ""));
-            var totalDays = 0;
+            var totalCall = Convert.ToInt32(ds.Tables["tblActCallsPerDay"].Compute("Sum(Calls)", ""));
             // Only days with calls count, so 10, 0 and 20 over three days average 30 / 2 = 15, not
             // 10.
-            totalDays = ds.Tables["tblActCallsPerDay"].Select("Calls <> 0").Length;
+            var totalDays = ds.Tables["tblActCallsPerDay"].Select("Calls <> 0").Length;
             if (totalDays == 0)
             {
                 // Guards the division below against zero when every day has no calls.

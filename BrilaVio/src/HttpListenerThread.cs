@@ -17,19 +17,19 @@ namespace BrilaVio
         private HttpListener listener;
         public event EventHandler<CRMAuthorizationCodeReceivedEventArgs> CRMAuthorizationCodeReceived;
 
-        public HttpListenerThread(string _listenUrl)
+        public HttpListenerThread(string listenUrl)
         {
-            if (string.IsNullOrEmpty(_listenUrl))
+            if (string.IsNullOrEmpty(listenUrl))
             {
-                _listenUrl = "https://localhost:7240";
+                listenUrl = "https://localhost:7240";
             }
-            if (!_listenUrl.EndsWith("/"))
+            if (!listenUrl.EndsWith("/"))
             {
-                _listenUrl += "/";
+                listenUrl += "/";
             }
 
             this.listener = new HttpListener();
-            this.listener.Prefixes.Add(_listenUrl); //https://localhost:7240/ is the uri for callback
+            this.listener.Prefixes.Add(listenUrl); //https://localhost:7240/ is the uri for callback
         }
 
         public void StartListen()

@@ -29,12 +29,12 @@ namespace BrilaVio
                 return false;
             }
 
-            var extension = new PhoneNumberUtils().TrimExtensionAndExtensionPrefix(phoneNumber);
-            if (string.IsNullOrEmpty(extension))
+            var numberWithoutExtension = new PhoneNumberUtils().TrimExtensionAndExtensionPrefix(phoneNumber);
+            if (string.IsNullOrEmpty(numberWithoutExtension))
             {
                 return false;
             }
-            return !ShouldNumberBeMasked(extension);
+            return !ShouldNumberBeMasked(numberWithoutExtension);
         }
 
         private bool IsPhoneNumberValid(string phoneNumber)

@@ -379,14 +379,14 @@ namespace BrilaVio
                 Topic += "/averagecallsbyhour";
             }
 
-            MqttApplicationMessage authCodeMessage = new MqttApplicationMessageBuilder()
+            MqttApplicationMessage reportRequestMessage = new MqttApplicationMessageBuilder()
                         .WithTopic(Topic)
                         .WithPayload(JsonSerializer.Serialize(request))
                         .WithQualityOfServiceLevel(MqttQualityOfServiceLevel.ExactlyOnce)
                         .WithMessageExpiryInterval(10)
                         .Build();
 
-            await _ManagedMqttClient.EnqueueAsync(authCodeMessage);
+            await _ManagedMqttClient.EnqueueAsync(reportRequestMessage);
         }
 
         /// <summary>

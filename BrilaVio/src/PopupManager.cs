@@ -148,27 +148,27 @@ internal class PopupManager
     /// Unhooks every handler, including ones this popup never had, which is harmless, then frees
     /// its slot so the list can reuse it.
     /// </summary>
-    private void PopupManager_Closed(object? sender, EventArgs a)
+    private void PopupManager_Closed(object? sender, EventArgs e)
     {
         Window window = (Window)sender;
         IPopup popup = (IPopup)sender;
-        ((Window)window).Loaded -= OnLoaded;
+        window.Loaded -= OnLoaded;
         window.Deactivated -= OnDeactivated;
         popup.GarvariaButtonClicked -= Popup_GarvariaButtonClicked;
         popup.CopyButtonClicked -= Popup_CopyButtonClicked;
         popup.TokenRefreshButtonClicked -= RefreshTokenButtonClicked;
         window.Closed -= PopupManager_Closed;
-        RemovePopupFromList(sender as IPopup);
+        RemovePopupFromList(popup);
     }
 
     /// <summary>
     /// Each popup closes itself 30 seconds after loading; if it was already closed, ClosePopup runs
     /// again on a closed window.
     /// </summary>
-    private async void OnLoaded(object a, RoutedEventArgs b)
+    private async void OnLoaded(object sender, RoutedEventArgs e)
     {
         await Task.Delay(TimeSpan.FromSeconds(30));
-        ClosePopup((IPopup)a);
+        ClosePopup((IPopup)sender);
 
     }
 
@@ -176,9 +176,9 @@ internal class PopupManager
     /// Puts Topmost back when focus moves away, so the popup stays above the window the user
     /// switches to.
     /// </summary>
-    private void OnDeactivated(object? a, EventArgs b)
+    private void OnDeactivated(object? sender, EventArgs e)
     {
-        ((Window)a).Topmost = true;
+        ((Window)sender).Topmost = true;
     }
 
     private async void Popup_GarvariaButtonClicked(IPopup sender, PhoneClient client)

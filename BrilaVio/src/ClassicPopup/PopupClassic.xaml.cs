@@ -13,7 +13,7 @@ public partial class PopUpClassic : Window, IPopup
     
     public Guid Guid { get; set; }
     public PopupInfo _popupInfo;
-    public Color Backgroudclolor;
+    public Color BackgroundColor;
 
 
     public string Number
@@ -89,17 +89,17 @@ public partial class PopUpClassic : Window, IPopup
 
         GarvaRiaButton.Click += OnGarvaRiaButtonOnMouseUp;
         // The close button here reports a skip, not a close, for known callers.
-        CloseButton.MouseUp += OnMouseButtonEventHandler;
+        CloseButton.MouseUp += OnKnownCallerCloseButtonOnMouseUp;
     }
 
 
-    private void OnMouseButtonEventHandler(object o, MouseButtonEventArgs mouseButtonEventArgs)
+    private void OnKnownCallerCloseButtonOnMouseUp(object sender, MouseButtonEventArgs mouseButtonEventArgs)
     {
         SkipUpdateButtonClicked?.Invoke(this, null);
         this.Close();
     }
 
-    private void OnGarvaRiaButtonOnMouseUp(object async, RoutedEventArgs routedEventArgs)
+    private void OnGarvaRiaButtonOnMouseUp(object sender, RoutedEventArgs routedEventArgs)
     {
         GarvariaButtonClicked?.Invoke(this, _popupInfo.Clients[0]);
         Close();
@@ -152,7 +152,7 @@ public partial class PopUpClassic : Window, IPopup
         }
     }
 
-    private void OnRightButtonOnMouseUp(object async, RoutedEventArgs routedEventArgs)
+    private void OnRightButtonOnMouseUp(object sender, RoutedEventArgs routedEventArgs)
     {
         SkipUpdateButtonClicked?.Invoke(this, null);
         Close();

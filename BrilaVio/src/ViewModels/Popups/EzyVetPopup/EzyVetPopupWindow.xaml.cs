@@ -97,7 +97,7 @@ public partial class EzyVetPopupWindow : Window, IPopup
             }
             else
             {
-                // Default to just the calle ID if we don't have one we assume it is invalid 
+                // Default to just the caller ID if we don't have one we assume it is invalid 
                 // and just say we don't know who it is.
                 CallerNameText.Text = string.IsNullOrEmpty(_popupInfo.CallerID) ? "Unknown Caller" : _popupInfo.CallerID;
                 PrimaryButton.Content = "Copy Number";
